@@ -57,6 +57,8 @@ public class Player : BotTarget
         instance = this;
         // The handlers are unsubscribed in OnDisable, so re-enabling does not add duplicates.
         StatsMain.de_Pause += LidarDisable;
+        StatsMain.de_Pause += Pause;
+        StatsMain.de_Resume += Resume;
         Player.de_Death += DeathAction;
         Player.de_Death += LidarDisable;
         Player.de_Finish += Finish;
@@ -66,6 +68,8 @@ public class Player : BotTarget
     {
         instance = null;
         StatsMain.de_Pause -= LidarDisable;
+        StatsMain.de_Pause -= Pause;
+        StatsMain.de_Resume -= Resume;
         Player.de_Death -= DeathAction;
         Player.de_Death -= LidarDisable;
         Player.de_Finish -= Finish;
