@@ -6,6 +6,7 @@ using UnityEngine;
 
 // Plays the game from typed lines: the number of frames, then the keys and buttons held during
 // them (KeyCode names, Mouse0 and Mouse1 the buttons) and mouse=dx,dy for each frame's movement.
+CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 Scene.Load();
 string line;
 while ((line = Console.ReadLine()) != null)
@@ -18,7 +19,7 @@ while ((line = Console.ReadLine()) != null)
     foreach (string word in words.Skip(1))
     {
         string[] move = word.StartsWith("mouse=") ? word.Substring(6).Split(',') : null;
-        if (move != null && move.Length == 2 && float.TryParse(move[0], NumberStyles.Float, CultureInfo.InvariantCulture, out mouse.x) && float.TryParse(move[1], NumberStyles.Float, CultureInfo.InvariantCulture, out mouse.y))
+        if (move != null && move.Length == 2 && float.TryParse(move[0], out mouse.x) && float.TryParse(move[1], out mouse.y))
             continue;
         if (Enum.TryParse(word, out KeyCode key) && Enum.IsDefined(key))
             keys.Add(key);
@@ -37,24 +38,19 @@ while ((line = Console.ReadLine()) != null)
 static void Print()
 {
     StatsMain stats = StatsMain.instance;
-    Console.WriteLine(Invariant($"t={Time.time:F2} state={stats.gameState} cursor={Cursor.lockState} visible={Cursor.visible} volume={AudioListener.volume:F2} audioPaused={AudioListener.pause} endPanel={OnOff(stats.end_P.activeSelf)} alpha={stats.end_P.GetComponent<UnityEngine.UI.Image>().color.a:F2} overlay={OnOff(stats.i_darkOverlay.gameObject.activeSelf)}"));
+    Console.WriteLine($"t={Time.time:F2} state={stats.gameState} cursor={Cursor.lockState} visible={Cursor.visible} volume={AudioListener.volume:F2} audioPaused={AudioListener.pause} endPanel={OnOff(stats.end_P.activeSelf)} alpha={stats.end_P.GetComponent<UnityEngine.UI.Image>().color.a:F2} overlay={OnOff(stats.i_darkOverlay.gameObject.activeSelf)}");
     Player player = Player.instance;
     PlayerCamera camera = PlayerCamera.instance;
-    if (player != null)
-    {
-        Console.WriteLine(Invariant($"player pos={player.transform.position} pitch={camera.rot.x:F1} yaw={camera.rot.y:F1} lidar={OnOff(player.lidar_psEm.enabled)} shareDelay={player.shareDelay:F2} decoys={player.emmiters} label=\"{player.t_emmiter.text}\" footsteps={player.walkSound} grounded={PlayerController.instance.isGrounded} hands={(camera.animatorInHandContainer.GetBool("Walk") ? "Walk" : "Idle")} handSpeed={camera.animatorInHandContainer.speed:F1}"));
-    }
+    Console.WriteLine($"player pos={player.transform.position} pitch={camera.rot.x:F1} yaw={camera.rot.y:F1} lidar={OnOff(player.lidar_psEm.enabled)} shareDelay={player.shareDelay:F2} decoys={player.emmiters} label=\"{player.t_emmiter.text}\" footsteps={(player.as_footsteps.isPlaying ? player.walkSound : WalkSound.na)} grounded={PlayerController.instance.isGrounded} hands={(camera.animatorInHandContainer.GetBool("Walk") ? "Walk" : "Idle")} handSpeed={camera.animatorInHandContainer.speed:F1}");
     Console.WriteLine($"camera pos={camera.transform.position}");
     foreach (Bot bot in UnityEngine.Object.FindObjectsOfType<Bot>())
     {
         Vector3[] corners = bot.nav.path.corners;
         string dest = corners.Length == 0 ? "none" : corners[corners.Length - 1].ToString();
-        Console.WriteLine(Invariant($"bot {bot.gameObject.name} state={bot.state} pos={bot.transform.position} dest={dest} speed={bot.nav.speed:F2} walkAnim={bot.animator.GetBool("Walk")} danger={OnOff(bot.s_danger.isPlaying)} lock={bot.stateLockT:F2} target={(bot.warnTarget ? bot.warnTarget.gameObject.name : "none")}"));
+        Console.WriteLine($"bot {bot.gameObject.name} state={bot.state} pos={bot.transform.position} dest={dest} speed={bot.nav.speed:F2} walkAnim={bot.animator.GetBool("Walk")} danger={OnOff(bot.s_danger.isPlaying)} lock={bot.stateLockT:F2} target={(bot.warnTarget ? bot.warnTarget.gameObject.name : "none")}");
     }
     foreach (Emmiter decoy in UnityEngine.Object.FindObjectsOfType<Emmiter>())
         Console.WriteLine($"decoy pos={decoy.transform.position}");
 }
 
 static string OnOff(bool on) => on ? "on" : "off";
-
-static string Invariant(FormattableString text) => text.ToString(CultureInfo.InvariantCulture);

@@ -34,9 +34,7 @@ public static class Scene
         float side = (2 * maze.width + 1) * maze.cellSize;
         GameObject floor = Make("Floor", mazeObject.transform);
         floor.layer = groundLayer;
-        BoxCollider floorBox = floor.AddComponent<BoxCollider>();
-        floorBox.center = new Vector3(side / 2 - maze.cellSize / 2, -0.5f, side / 2 - maze.cellSize / 2);
-        floorBox.size = new Vector3(side, 1, side);
+        Box(floor, new Vector3(side / 2 - maze.cellSize / 2, -0.5f, side / 2 - maze.cellSize / 2), new Vector3(side, 1, side), false);
 
         GameObject prefabs = Make("Prefabs", null, new List<GameObject>());
         GameObject decoy = Make("Emmiter", prefabs.transform);
@@ -44,9 +42,7 @@ public static class Scene
         emmiter.triggerPower = 2f;
         decoy.AddComponent<Rigidbody>();
         decoy.layer = playerLayer;
-        BoxCollider decoyBox = decoy.AddComponent<BoxCollider>();
-        decoyBox.size = new Vector3(0.3f, 0.3f, 0.3f);
-        decoyBox.isTrigger = true;
+        Box(decoy, Vector3.zero, new Vector3(0.3f, 0.3f, 0.3f), true);
         GameObject decoyParticles = Make("ps", decoy.transform);
         decoyParticles.AddComponent<ParticleSystem>();
         typeof(Emmiter).GetField("ps", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(emmiter, decoyParticles.transform);
@@ -63,9 +59,7 @@ public static class Scene
         GameObject playerCollider = Make("collider", body);
         playerCollider.tag = "Player";
         playerCollider.layer = playerLayer;
-        BoxCollider playerBox = playerCollider.AddComponent<BoxCollider>();
-        playerBox.center = new Vector3(0, 1, 0);
-        playerBox.size = new Vector3(0.6f, 2, 0.6f);
+        Box(playerCollider, new Vector3(0, 1, 0), new Vector3(0.6f, 2, 0.6f), false);
         GameObject playerLidar = Make("lidar", playerObject.transform);
         player.lidar_ps = playerLidar.AddComponent<ParticleSystem>();
         player.lidar_sound = playerLidar.AddComponent<AudioSource>();
@@ -88,10 +82,7 @@ public static class Scene
 
         GameObject finish = Make("Finish", null, roots);
         finish.transform.position = new Vector3(side - 2 * maze.cellSize, 0, side - 2 * maze.cellSize);
-        BoxCollider finishBox = finish.AddComponent<BoxCollider>();
-        finishBox.center = new Vector3(0, 1, 0);
-        finishBox.size = new Vector3(2, 2, 2);
-        finishBox.isTrigger = true;
+        Box(finish, new Vector3(0, 1, 0), new Vector3(2, 2, 2), true);
         finish.AddComponent<Finish>();
 
         foreach (GameObject root in roots)
@@ -109,22 +100,30 @@ public static class Scene
         bot.s_danger = botObject.AddComponent<AudioSource>();
         bot.maskGround = 1 << groundLayer;
         bot.maskPlayer = 1 << playerLayer;
-        Transform bone = botObject.transform;
-        foreach (string boneName in new[] { "hips", "spine", "neck" })
-        {
-            bone = Make(boneName, bone).transform;
-            bone.localPosition = new Vector3(0, bone.parent == botObject.transform ? 0.9f : 0.4f, 0);
-        }
-        bot.head = bone;
+        Transform spine = Bone("spine", Bone("hips", botObject.transform, new Vector3(0, 0.9f, 0)), new Vector3(0, 0.4f, 0));
+        bot.head = Bone("head", spine, new Vector3(0, 0.4f, 0));
+        Bone("hand", Bone("arm", spine, new Vector3(0.2f, 0.3f, 0)), new Vector3(0.5f, 0, 0));
         GameObject lidar = Make("lidar", botObject.transform);
         bot.lidar_ps = lidar.AddComponent<ParticleSystem>();
         bot.lidar_sound = lidar.AddComponent<AudioSource>();
         GameObject trigger = Make("trigger", botObject.transform);
-        BoxCollider triggerBox = trigger.AddComponent<BoxCollider>();
-        triggerBox.center = new Vector3(0, 1, 0);
-        triggerBox.size = new Vector3(4, 2, 4);
-        triggerBox.isTrigger = true;
+        Box(trigger, new Vector3(0, 1, 0), new Vector3(4, 2, 4), true);
         trigger.AddComponent<BotTrigger>();
+    }
+
+    static Transform Bone(string name, Transform parent, Vector3 localPosition)
+    {
+        Transform bone = Make(name, parent).transform;
+        bone.localPosition = localPosition;
+        return bone;
+    }
+
+    static void Box(GameObject go, Vector3 center, Vector3 size, bool isTrigger)
+    {
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.center = center;
+        box.size = size;
+        box.isTrigger = isTrigger;
     }
 
     /// <summary>

@@ -18,9 +18,6 @@ namespace UnityEngine.AI
     {
         public const int AllAreas = -1;
 
-        /// <summary>
-        /// True where the top of a solid collider lies under the point within maxDistance.
-        /// </summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             Collider ground = Engine.All<Collider>().Where(c => !c.isTrigger && c.Under(sourcePosition) && c.Max.y <= sourcePosition.y + 0.01f && sourcePosition.y - c.Max.y <= maxDistance)

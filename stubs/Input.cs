@@ -12,14 +12,10 @@ namespace UnityEngine
 
     public static class Input
     {
-        /// <summary>
-        /// Keys and buttons the host holds; those in down went down this frame.
-        /// </summary>
+        // Set by the host: the keys and buttons held, those that went down this frame, and the
+        // mouse's movement this frame.
         public static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         public static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        /// <summary>
-        /// The mouse's movement this frame.
-        /// </summary>
         public static Vector2 mouse;
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
@@ -52,9 +48,6 @@ namespace UnityEngine
         public static void Log(object message) => Console.Error.WriteLine(message);
     }
 
-    /// <summary>
-    /// There is no renderer: gizmos keep their colour and draw nothing.
-    /// </summary>
     public static class Gizmos
     {
         public static Color color;

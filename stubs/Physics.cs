@@ -1,5 +1,5 @@
-// Plain stand-in for Unity's physics (not Unity itself): colliders are world boxes, rigidbodies
-// fall onto what lies under them, and triggers report who enters and leaves them.
+// Plain stand-in for Unity's physics (not Unity itself): colliders are axis-aligned world boxes,
+// rigidbodies fall onto what lies under them, and triggers report who enters and leaves them.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,26 +9,9 @@ namespace UnityEngine
     {
         public bool isTrigger;
 
-        internal abstract Vector3 Extents();
-        internal abstract Vector3 LocalCenter();
-
-        internal Vector3 Center => transform.position + transform.rotation * LocalCenter();
-
-        /// <summary>
-        /// Half the size of the world box around the rotated collider.
-        /// </summary>
-        internal Vector3 Half
-        {
-            get
-            {
-                Vector3 e = Extents();
-                Quaternion r = transform.rotation;
-                return Abs(r * new Vector3(e.x, 0, 0)) + Abs(r * new Vector3(0, e.y, 0)) + Abs(r * new Vector3(0, 0, e.z));
-
-                static Vector3 Abs(Vector3 v) => new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z));
-            }
-        }
-
+        internal abstract Vector3 Half { get; }
+        internal abstract Vector3 LocalCenter { get; }
+        internal Vector3 Center => transform.position + transform.rotation * LocalCenter;
         internal Vector3 Min => Center - Half;
         internal Vector3 Max => Center + Half;
 
@@ -40,8 +23,8 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = new Vector3(1, 1, 1);
 
-        internal override Vector3 Extents() => size / 2;
-        internal override Vector3 LocalCenter() => center;
+        internal override Vector3 Half => size / 2;
+        internal override Vector3 LocalCenter => center;
     }
 
     public class CapsuleCollider : Collider
@@ -51,13 +34,16 @@ namespace UnityEngine
         public float radius = 0.5f;
         public int direction = 1;
 
-        internal override Vector3 Extents()
+        internal override Vector3 Half
         {
-            float half = height / 2 > radius ? height / 2 : radius;
-            return new Vector3(direction == 0 ? half : radius, direction == 1 ? half : radius, direction == 2 ? half : radius);
+            get
+            {
+                float half = Mathf.Max(height / 2, radius);
+                return new Vector3(direction == 0 ? half : radius, direction == 1 ? half : radius, direction == 2 ? half : radius);
+            }
         }
 
-        internal override Vector3 LocalCenter() => center;
+        internal override Vector3 LocalCenter => center;
     }
 
     public class Rigidbody : Component
@@ -92,8 +78,7 @@ namespace UnityEngine
             int count = 0;
             foreach (Collider c in Colliders(layerMask))
             {
-                Vector3 min = c.Min, max = c.Max;
-                Vector3 closest = new Vector3(Mathf.Clamp(position.x, min.x, max.x), Mathf.Clamp(position.y, min.y, max.y), Mathf.Clamp(position.z, min.z, max.z));
+                Vector3 closest = new Vector3(Mathf.Clamp(position.x, c.Min.x, c.Max.x), Mathf.Clamp(position.y, c.Min.y, c.Max.y), Mathf.Clamp(position.z, c.Min.z, c.Max.z));
                 if (count < results.Length && Vector3.Distance(closest, position) <= radius) results[count++] = c;
             }
             return count;
@@ -110,18 +95,13 @@ namespace UnityEngine
             foreach (Collider c in Colliders(layerMask))
             {
                 float enter = float.MinValue, exit = float.MaxValue;
-                Vector3 min = c.Min, max = c.Max;
                 for (int axis = 0; axis < 3; axis++)
                 {
-                    float o = Get(origin, axis), d = Get(direction, axis);
-                    if (Mathf.Abs(d) < 1e-6f)
-                    {
-                        if (o < Get(min, axis) || Get(max, axis) < o) exit = float.MinValue;
-                        continue;
-                    }
-                    float t1 = (Get(min, axis) - o) / d, t2 = (Get(max, axis) - o) / d;
-                    enter = System.Math.Max(enter, System.Math.Min(t1, t2));
-                    exit = System.Math.Min(exit, System.Math.Max(t1, t2));
+                    float o = Get(origin, axis), d = Get(direction, axis), t1 = (Get(c.Min, axis) - o) / d, t2 = (Get(c.Max, axis) - o) / d;
+                    if (d == 0 && (o < Get(c.Min, axis) || Get(c.Max, axis) < o)) exit = float.MinValue;
+                    if (d == 0) continue;
+                    enter = Mathf.Max(enter, Mathf.Min(t1, t2));
+                    exit = Mathf.Min(exit, Mathf.Max(t1, t2));
                 }
                 if (0 <= enter && enter <= exit && enter <= maxDistance && enter < nearest)
                 {
@@ -134,22 +114,18 @@ namespace UnityEngine
             static float Get(Vector3 v, int axis) => axis == 0 ? v.x : axis == 1 ? v.y : v.z;
         }
 
-        /// <summary>
-        /// Free bodies fall and come to rest on the top of a solid collider below them, agents walk
-        /// to their destinations, then trigger enters and exits are sent.
-        /// </summary>
         internal static void Step()
         {
             float dt = Time.fixedDeltaTime;
-            List<Collider> solid = Engine.All<Collider>().Where(c => !c.isTrigger).ToList();
+            List<Collider> all = Engine.All<Collider>().ToList();
             foreach (Rigidbody rb in Engine.All<Rigidbody>().Where(rb => !rb.isKinematic))
             {
                 Transform t = rb.transform;
-                List<Collider> own = rb.gameObject.GetComponentsInHierarchy();
+                List<Collider> own = all.Where(c => Root(c.transform) == Root(t)).ToList();
                 float bottom = own.Count == 0 ? 0 : own.Min(c => c.Min.y) - t.position.y;
                 rb.linearVelocity += dt * new Vector3(0, -9.81f, 0);
                 Vector3 next = t.position + dt * rb.linearVelocity;
-                float ground = solid.Where(c => !own.Contains(c) && c.Under(next) && c.Max.y <= t.position.y + bottom + 0.01f)
+                float ground = all.Where(c => !c.isTrigger && !own.Contains(c) && c.Under(next) && c.Max.y <= t.position.y + bottom + 0.01f)
                     .Select(c => c.Max.y).DefaultIfEmpty(float.MinValue).Max();
                 if (next.y + bottom <= ground)
                 {
@@ -163,14 +139,15 @@ namespace UnityEngine
             foreach (AI.NavMeshAgent agent in Engine.All<AI.NavMeshAgent>().Where(agent => agent.enabled))
                 agent.Move(dt);
 
-            List<Collider> all = Engine.All<Collider>().ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
             {
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider a = all[i], b = all[j];
-                    if ((a.isTrigger || b.isTrigger) && a.transform.Root() != b.transform.Root() && Overlap(a, b)) now.Add((a, b));
+                    Vector3 d = a.Center - b.Center, h = a.Half + b.Half;
+                    if ((a.isTrigger || b.isTrigger) && Root(a.transform) != Root(b.transform) && Mathf.Abs(d.x) <= h.x && Mathf.Abs(d.y) <= h.y && Mathf.Abs(d.z) <= h.z)
+                        now.Add((a, b));
                 }
             }
             foreach (var (a, b) in now.Where(pair => !touching.Contains(pair)))
@@ -178,12 +155,6 @@ namespace UnityEngine
             foreach (var (a, b) in touching.Where(pair => !now.Contains(pair) && pair.Item1 && pair.Item2))
                 Tell(a, b, "OnTriggerExit");
             touching = now;
-
-            static bool Overlap(Collider a, Collider b)
-            {
-                Vector3 d = a.Center - b.Center, h = a.Half + b.Half;
-                return Mathf.Abs(d.x) <= h.x && Mathf.Abs(d.y) <= h.y && Mathf.Abs(d.z) <= h.z;
-            }
         }
 
         static void Tell(Collider a, Collider b, string message)
@@ -194,14 +165,6 @@ namespace UnityEngine
                 if (behaviour.onEnabled) Engine.Send(behaviour, message, a);
         }
 
-        static Transform Root(this Transform t) => t.parent == null ? t : t.parent.Root();
-
-        static List<Collider> GetComponentsInHierarchy(this GameObject go)
-        {
-            List<Collider> found = go.components.OfType<Collider>().ToList();
-            foreach (Transform child in go.transform)
-                found.AddRange(child.gameObject.GetComponentsInHierarchy());
-            return found;
-        }
+        static Transform Root(Transform t) => t.parent == null ? t : Root(t.parent);
     }
 }
