@@ -75,7 +75,6 @@ public static class Scene
         playerCamera.camHands = Make("camHands", cameraObject.transform).AddComponent<Camera>();
         GameObject hands = Make("hands", playerCamera.camHands.transform);
         playerCamera.animatorInHandContainer = hands.AddComponent<Animator>();
-        playerCamera.animatorHand = Make("hand", hands.transform).AddComponent<Animator>();
 
         MakeBot("Bot1", new Vector3(10, 0, 10), roots);
         MakeBot("Bot2", new Vector3(30, 0, 2), roots);
