@@ -73,8 +73,7 @@ public static class Scene
         playerCamera.cam = Make("cam", cameraObject.transform).AddComponent<Camera>();
         playerCamera.camUI = Make("camUI", cameraObject.transform).AddComponent<Camera>();
         playerCamera.camHands = Make("camHands", cameraObject.transform).AddComponent<Camera>();
-        GameObject hands = Make("hands", playerCamera.camHands.transform);
-        playerCamera.animatorInHandContainer = hands.AddComponent<Animator>();
+        playerCamera.animatorInHandContainer = Make("hands", playerCamera.camHands.transform).AddComponent<Animator>();
 
         MakeBot("Bot1", new Vector3(10, 0, 10), roots);
         MakeBot("Bot2", new Vector3(30, 0, 2), roots);
