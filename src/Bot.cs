@@ -195,8 +195,8 @@ public class Bot : MonoBehaviour
 
         if (stateTarget == BotState.Warn || stateTarget == BotState.Danger)
         {
-            // For Warn the state is only assigned here; ChangeState is skipped, so the speed and
-            // animation are not updated.
+            // Entering Warn goes through ChangeState, so the speed and animation follow.
+            if (state != stateTarget) ChangeState(stateTarget);
             state = stateTarget;
         }
         else

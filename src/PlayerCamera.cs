@@ -46,10 +46,16 @@ public class PlayerCamera : MonoBehaviour
         StatsMain.de_Resume += Resume;
     }
 
+    private void OnDestroy()
+    {
+        StatsMain.de_Pause -= Pause;
+        StatsMain.de_Resume -= Resume;
+    }
+
     private void Start()
     {
         // Pitch comes from the camera, yaw from the player body, so the first frame does not snap.
-        rot = new Vector2(transform.eulerAngles.x, Player.instance.transform.eulerAngles.y);
+        rot = new Vector2(Mathf.DeltaAngle(0, transform.eulerAngles.x), Player.instance.transform.eulerAngles.y);
         player = Player.instance;
         head = Player.instance.transform.Find("body").Find("head");
     }

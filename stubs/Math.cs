@@ -136,5 +136,6 @@ namespace UnityEngine
         public static float Max(float a, float b) => MathF.Max(a, b);
         public static float Min(float a, float b) => MathF.Min(a, b);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
+        public static float DeltaAngle(float current, float target) => ((target - current) % 360 + 540) % 360 - 180;
     }
 }

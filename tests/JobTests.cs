@@ -84,6 +84,9 @@ public class JobTests
     public void J04_the_mouse_turns_the_camera_which_follows_the_head_while_the_hands_bob()
     {
         PlayerCamera camera = PlayerCamera.instance;
+        camera.transform.rotation = Quaternion.Euler(-10, 0, 0);
+        Play(1);
+        Assert.Equal(-10f, camera.rot.x, 3);
         Scene.Play(1, new Vector2(10, 50));
         Assert.Equal(new Vector2(-80, 20), camera.rot);
         Assert.Equal(20f, camera.transform.eulerAngles.y, 3);
@@ -115,7 +118,7 @@ public class JobTests
     {
         Play(2, KeyCode.Mouse0);
         Bot bot2 = Object.FindObjectsOfType<Bot>().Single(bot => bot != bot1);
-        Assert.True(bot1.state == BotState.Warn && bot1.warnTarget == player);
+        Assert.True(bot1.state == BotState.Warn && bot1.warnTarget == player && bot1.nav.speed == 1);
         Near(player.transform.position, Destination(bot1));
         Assert.True(bot2.state == BotState.Walk && bot2.warnTarget == null);
         Play(60);
