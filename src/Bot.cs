@@ -377,7 +377,7 @@ public class Bot : MonoBehaviour
             nav.SetDestination(target.Value);
             // The lock lasts 80% of the expected travel time; for example, a 10-unit path at speed
             // 0.5 locks for 16 s before a new destination is picked.
-            stateLockT = 0.8f * global.MavMeshPathLength(nav) / nav.speed;
+            stateLockT = 0.8f * global.NavMeshPathLength(nav) / nav.speed;
         }
         else
         {

@@ -11,7 +11,7 @@ public static class global
     /// <summary>
     /// The length of the agent's path: the distances between its corners added up.
     /// </summary>
-    public static float MavMeshPathLength(NavMeshAgent nav)
+    public static float NavMeshPathLength(NavMeshAgent nav)
     {
         Vector3[] corners = nav.path.corners;
         float length = 0f;
