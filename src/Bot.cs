@@ -137,8 +137,7 @@ public class Bot : MonoBehaviour
 
     bool IsNavMeshAvailable(Vector3 position, float radius)
     {
-        NavMeshHit hit;
-        return NavMesh.SamplePosition(position, out hit, radius, NavMesh.AllAreas);
+        return NavMesh.SamplePosition(position, out _, radius, NavMesh.AllAreas);
     }
 
     private void Start()

@@ -104,8 +104,8 @@ public class Player : BotTarget
         CamHand = PlayerCamera.instance.camHands;
         footStepsSounds = new Dictionary<WalkSound, AudioClipData>()
         {
-            [WalkSound.Walk] = (new AudioClipData(global.GetSound("Entity/Sounds/Walk"), 0.7f)),
-            [WalkSound.Run] = (new AudioClipData(global.GetSound("Entity/Sounds/Run"), 1.0f)),
+            [WalkSound.Walk] = new AudioClipData(global.GetSound("Entity/Sounds/Walk"), 0.7f),
+            [WalkSound.Run] = new AudioClipData(global.GetSound("Entity/Sounds/Run"), 1.0f),
         };
     }
 
@@ -348,10 +348,9 @@ public class Player : BotTarget
         Cursor.visible = true;
         StatsMain.instance.end_P.SetActive(true);
         Rigidbody rb;
-        BoxCollider collider;
         // An added collider lets the camera rest on the floor instead of falling through; existing
         // components are reused so repeated deaths add no duplicates.
-        if (!PlayerCamera.instance.gameObject.TryGetComponent<BoxCollider>(out collider))
+        if (!PlayerCamera.instance.gameObject.TryGetComponent<BoxCollider>(out _))
             PlayerCamera.instance.gameObject.AddComponent<BoxCollider>();
         if (!PlayerCamera.instance.gameObject.TryGetComponent<Rigidbody>(out rb))
             rb = PlayerCamera.instance.gameObject.AddComponent<Rigidbody>();
