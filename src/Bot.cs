@@ -352,7 +352,7 @@ public class Bot : MonoBehaviour
         }
     }
 
-    AudioSource DangerSoundTemp()
+    AudioSource PlayDangerSound()
     {
         s_danger.loop = true;
         s_danger.Play();
@@ -395,7 +395,7 @@ public class Bot : MonoBehaviour
         nav.speed = 2.0f;
         nav.SetDestination(Player.instance.transform.position);
         stateLockT = _stateLockTDanger;
-        DangerSoundTemp();
+        PlayDangerSound();
     }
 
     Vector3? destination()
